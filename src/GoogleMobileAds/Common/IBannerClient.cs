@@ -1,0 +1,32 @@
+namespace GoogleMobileAds.Common
+{
+    using System;
+    using GoogleMobileAds.Api;
+
+    /// <summary>
+    /// Every event passes EventArgs except load failure, which passes AdFailedToLoadEventArgs.
+    /// CreateBannerView takes the unit id, size and position.
+    /// </summary>
+    internal interface IBannerClient
+    {
+        event EventHandler<EventArgs> OnAdLoaded;
+
+        event EventHandler<AdFailedToLoadEventArgs> OnAdFailedToLoad;
+
+        event EventHandler<EventArgs> OnAdOpening;
+
+        event EventHandler<EventArgs> OnAdClosed;
+
+        event EventHandler<EventArgs> OnAdLeavingApplication;
+
+        void CreateBannerView(string adUnitId, AdSize adSize, AdPosition position);
+
+        void LoadAd(AdRequest request);
+
+        void ShowBannerView();
+
+        void HideBannerView();
+
+        void DestroyBannerView();
+    }
+}
