@@ -1042,7 +1042,7 @@ public class GameController : MonoBehaviour
     {
         int ach_index = 0;
 
-        for (int i = 0; i < gameStatic.ach.Count - 1; i++)
+        for (int i = 0; i < gameStatic.ach.Count; i++)
         {
             if (score < gameStatic.ach[i].score)
             {

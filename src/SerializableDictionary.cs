@@ -1,0 +1,15 @@
+using System;
+using System.Collections.Generic;
+using System.Runtime.Serialization;
+
+[Serializable]
+public class SerializableDictionary<TKey, TValue> : Dictionary<TKey, TValue>
+{
+	public SerializableDictionary()
+	{
+	}
+
+	protected SerializableDictionary(SerializationInfo info, StreamingContext context) : base(info, context)
+	{
+	}
+}
