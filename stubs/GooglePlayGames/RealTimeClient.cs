@@ -278,8 +278,9 @@ namespace GooglePlayGames.BasicApi.RealTime
             {
                 PlayGamesPlatform.Log(r.other + " left the room");
                 r.listener.OnPeersDisconnected(new[] { r.other.ParticipantId });
-                r.listener.OnParticipantLeft(r.other);
                 r.state = State.PeerGone;
+                // As on the service, the room no longer counts as connected when the participant's leaving is told.
+                r.listener.OnParticipantLeft(r.other);
             }
         }
 
