@@ -252,10 +252,12 @@ public class GameController : MonoBehaviour
             {
                 if (_l == 0)
                 {
-                    StartEnergyTimer(30);
+                    if (!energyTimer)
+                        StartEnergyTimer(30);
                 }
                 else
                 {
+                    energyTimer = false;
                     timerConnections.DisconnectAll();
                 }
                 scene.livesPanel.lives = _l;
@@ -498,6 +500,7 @@ public class GameController : MonoBehaviour
     public void LeaveRoom()
     {
         isOnlineGame = false;
+        roundTimer.DisconnectAll();
         if (PlayGamesPlatform.Instance != null && PlayGamesPlatform.Instance.RealTime != null)
             PlayGamesPlatform.Instance.RealTime.LeaveRoom();
     }
@@ -1040,7 +1043,7 @@ public class GameController : MonoBehaviour
 
     public void ReportAchievements(int score)
     {
-        int ach_index = 0;
+        int ach_index = gameStatic.ach.Count - 1;
 
         for (int i = 0; i < gameStatic.ach.Count; i++)
         {

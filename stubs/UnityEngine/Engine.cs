@@ -54,20 +54,8 @@ namespace UnityEngine
             Time.deltaTime = deltaTime;
             Now += deltaTime;
 
-            MonoBehaviour[] all = behaviours.ToArray();
-            foreach (MonoBehaviour b in all)
-            {
-                if (!b.started && IsRunning(b))
-                {
-                    b.started = true;
-                    object result = CallLifecycle(b, "Start");
-                    if (result is IEnumerator routine)
-                    {
-                        b.StartCoroutine(routine);
-                    }
-                }
-            }
-            foreach (MonoBehaviour b in all)
+            StartPending();
+            foreach (MonoBehaviour b in behaviours.ToArray())
             {
                 if (b.started && IsRunning(b))
                 {
@@ -220,6 +208,23 @@ namespace UnityEngine
             return null;
         }
 
+        // As in the engine's frame, behaviours that became active start before input reaches them.
+        static void StartPending()
+        {
+            foreach (MonoBehaviour b in behaviours.ToArray())
+            {
+                if (!b.started && IsRunning(b))
+                {
+                    b.started = true;
+                    object result = CallLifecycle(b, "Start");
+                    if (result is IEnumerator routine)
+                    {
+                        b.StartCoroutine(routine);
+                    }
+                }
+            }
+        }
+
         public static void Tap(GameObject go)
         {
             Release(go);
@@ -231,6 +236,10 @@ namespace UnityEngine
 
         public static void Release(GameObject go)
         {
+            if (!Paused)
+            {
+                StartPending();
+            }
             foreach (IPointerUpHandler handler in go.GetComponents<IPointerUpHandler>())
             {
                 Guard(() => handler.OnPointerUp(new PointerEventData()));
