@@ -38,8 +38,24 @@ public abstract class GameTest : IDisposable
             saved.energy.Value = energy;
             Save(saved);
         }
+        Relaunch();
+    }
+
+    // The app started again on what it saved.
+    protected void Relaunch()
+    {
+        Engine.Reset();
         game = GameScene.Build();
         Run(1.5f);
+    }
+
+    protected void StartOfflineMatch(string skin)
+    {
+        Start();
+        Tap("PlayButton");
+        Tap("OfflineButton");
+        Tap(skin);
+        Run(3);
     }
 
     protected void Save(PlayerData player)

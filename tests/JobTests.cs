@@ -107,11 +107,7 @@ public class JobTests : GameTest
     public void OfflineMatchAgainstBot()
     {
         UnityEngine.Random.InitState(7);
-        Start();
-        Tap("PlayButton");
-        Tap("OfflineButton");
-        Tap("Skin1");
-        Run(3);
+        StartOfflineMatch("Skin1");
         Assert.Equal(("fighter_1", "You"), (SpriteOf("LeftFighter"), TextOf("LeftPlayerName")));
         Drag("LeftSlider", 10);
         Tap("SuperButton");
@@ -222,11 +218,7 @@ public class JobTests : GameTest
     [Fact]
     public void PauseWindowInMatch()
     {
-        Start();
-        Tap("PlayButton");
-        Tap("OfflineButton");
-        Tap("Skin0");
-        Run(3);
+        StartOfflineMatch("Skin0");
         Tap("PauseButton");
         Assert.True(Shown("PauseWindow"));
         Tap("CloseButton");

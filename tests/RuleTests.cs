@@ -10,11 +10,7 @@ public class RuleTests : GameTest
 {
     void Match()
     {
-        Start();
-        Tap("PlayButton");
-        Tap("OfflineButton");
-        Tap("Skin1");
-        Run(3);
+        StartOfflineMatch("Skin1");
         Assert.True(game.skinsChosed && Shown("AttackButton"));
     }
 
@@ -295,9 +291,7 @@ public class RuleTests : GameTest
             if (relaunch)
             {
                 Save(game.player);
-                Engine.Reset();
-                game = GameScene.Build();
-                Run(1.5f);
+                Relaunch();
             }
             Engine.Pause(false);
         }
@@ -321,9 +315,7 @@ public class RuleTests : GameTest
         game.player.sound.Value = false;
         Engine.Pause(true);
         Engine.Pause(false);
-        Engine.Reset();
-        game = GameScene.Build();
-        Run(1.5f);
+        Relaunch();
         Assert.Equal(2, game.player.energy.Value);
         Assert.False(game.player.persistent.firstTime);
         var sound = Find("SoundToggle").GetComponent<Image>();

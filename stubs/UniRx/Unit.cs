@@ -4,18 +4,8 @@ using System;
 namespace UniRx
 {
     [Serializable]
-    public struct Unit : IEquatable<Unit>
+    public struct Unit
     {
         public static readonly Unit Default = new Unit();
-
-        public bool Equals(Unit other)
-        {
-            return true;
-        }
-
-        public override string ToString()
-        {
-            return "()";
-        }
     }
 }

@@ -35,12 +35,8 @@ namespace UnityEngine
         internal readonly List<Component> components = new List<Component>();
         internal readonly Func<GameObject> build;
 
-        public GameObject(string name)
+        public GameObject(string name) : this(name, null)
         {
-            this.name = name;
-            transform = new RectTransform();
-            transform.gameObject = this;
-            components.Add(transform);
             Engine.objects.Add(this);
         }
 
