@@ -193,6 +193,9 @@ public class GameController : MonoBehaviour
                 scene.ShowScreen(Screens.menu);
                 scene.menu.ShowMain();
                 gameState = null;
+                receivedMessages.Clear();
+                MessagePlayed = true;
+                PlayingMessage = false;
                 isOnlineGame = false;
                 LeaveRoom();
                 vsListener.waitingRoomUI.Value = false;
@@ -927,6 +930,7 @@ public class GameController : MonoBehaviour
             Dictionary<string, object> param = gameState.stats.GetStatsDict();
             param.Add("Winner", isWinner);
             Analytics.CustomEvent("FightInfo", param);
+            isOnlineGame = false;
         }
     }
 

@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Text.RegularExpressions;
 using System.Threading;
 using GooglePlayGames.BasicApi.Multiplayer;
 using GooglePlayGames.BasicApi.RealTime;
@@ -17,9 +18,10 @@ class FarSide : RealTimeMultiplayerListener
     public readonly List<Message> got = new List<Message>();
     public bool left;
 
-    public void Send(MessageType type, float power)
+    public void Send(MessageType type, float power, bool status = false)
     {
-        client.SendMessage(true, "p1", new Message(type) { power = power }.bytes);
+        string other = client.GetSelf().ParticipantId == "p1" ? "p2" : "p1";
+        client.SendMessage(true, other, new Message(type) { power = power, status = status }.bytes);
     }
 
     public void OnRealTimeMessageReceived(bool isReliable, string senderId, byte[] data)
@@ -82,29 +84,22 @@ public class OnlineTests : GameTest
     }
 
     // The game waits in the room, the far side joins; both reach the skin screen.
-    void Connect(bool invite = false, Action waiting = null)
+    void Connect(Action waiting = null)
     {
         Start(player: "Ann");
         Tap("PlayButton");
         Tap("OnlineButton");
-        Tap(invite ? "InviteFriendsButton" : "FastMatchButton");
+        Tap("FastMatchButton");
         waiting?.Invoke();
         Until(() => log.ToString().Contains("waiting for a player at"));
-        if (invite)
-        {
-            far.client.AcceptFromInbox(far);
-        }
-        else
-        {
-            far.client.CreateQuickGame(1, 1, 0, far);
-        }
+        far.client.CreateQuickGame(1, 1, 0, far);
         Until(() => Shown("Skin1") && far.got.Any(m => m.type == MessageType.game && m.status));
         Run(0.1f);
     }
 
     void Fight(Action waiting = null)
     {
-        Connect(false, waiting);
+        Connect(waiting);
         Tap("Skin1");
         far.Send(MessageType.skin, 2);
         Until(() => Shown("AttackButton"));
@@ -128,6 +123,16 @@ public class OnlineTests : GameTest
         Assert.Equal(10, far.got.Count(m => m.type == MessageType.damage && m.power == 1 && !m.status));
         Assert.Contains(far.got, m => m.type == MessageType.win && m.status);
         Assert.Matches(@"Analytics: FightInfo \{fightTime=\d+, turns=11, skinNum=2, defendsCount=10, superAttacksCount=0, normalAttacksCount=0, sumPower=0, Winner=False\}", log.ToString());
+
+        // The far side leaving after the result neither turns the loss into a win nor reports one.
+        far.client.LeaveRoom();
+        Thread.Sleep(200);
+        Run(3);
+        Assert.Contains("(p2) left the room", log.ToString());
+        Assert.Single(Regex.Matches(log.ToString(), "FightInfo"));
+        Assert.Equal("You lose", game.scene.GetWindow<GameEndWindow>("GameEndWindow").windowText.text);
+        Assert.Equal(4, game.player.energy.Value);
+        Assert.False(File.Exists(Path.Combine(dataPath, "playgames_Ann.txt")));
     }
 
     [Fact]
@@ -140,19 +145,40 @@ public class OnlineTests : GameTest
         Assert.Contains("score\tYOUR_LEADERBOARD_ID\t1", File.ReadAllText(Path.Combine(dataPath, "playgames_Ann.txt")));
     }
 
+    // The far side waits for its invited friend; the game, as the joining copy, accepts from the inbox.
     [Fact]
     public void InvitedFriendAcceptingFromInboxStartsMatch()
     {
-        Connect(true);
+        Start(player: "Ann");
+        far.client.CreateWithInvitationScreen(1, 1, 0, far);
+        Until(() => log.ToString().Contains("waiting for a player at"));
+        Tap("PlayButton");
+        Tap("OnlineButton");
+        Tap("ViewInvitesButton");
+        Until(() => game.isOnlineGame);
+        Assert.False(game.gameState.me.isHost);
+        far.Send(MessageType.game, 0, true);
+        Until(() => Shown("Skin1"));
     }
 
+    // Paused while the round's damage and next roundstart still wait in the queue: the match is dropped with them.
     [Fact]
     public void AppPausedInOnlineMatchGoesToMenuAndLeavesRoom()
     {
-        Connect();
+        Fight();
+        Tap("AttackButton");
+        Assert.NotEmpty(game.receivedMessages);
         UnityEngine.Engine.Pause(true);
         Until(() => far.left);
         Assert.True(Shown("PlayButton"));
+        UnityEngine.Engine.Pause(false);
+        Run(2);
+        Tap("PlayButton");
+        Tap("OfflineButton");
+        Tap("Skin0");
+        Run(3);
+        Assert.True(Shown("AttackButton"));
+        Assert.Equal("You", Find("LeftPlayerName").GetComponent<UnityEngine.UI.Text>().text);
     }
 
     public override void Dispose()

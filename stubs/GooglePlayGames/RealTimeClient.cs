@@ -3,6 +3,9 @@
 // default localhost:47100): the copy that waits (listens) is participant "p1", the copy that joins "p2".
 // Sockets run on a background thread; the room's state changes and every listener callback come on the
 // engine's frames (Engine.Post). Frames on the wire: int32 length (little endian), kind byte, payload.
+// As over the service's network, the joining copy hears first that the room connected: it sends its Ack from the
+// frame in which its listener was told, and the waiting copy tells its own listener some frames after that Ack,
+// so the joining copy's game is set up before the waiting copy's first message comes.
 using System;
 using System.Buffers.Binary;
 using System.Collections.Generic;
@@ -34,6 +37,7 @@ namespace GooglePlayGames.BasicApi.RealTime
         }
 
         const byte Hello = 1, Welcome = 2, Ack = 3, Reliable = 4, Unreliable = 5;
+        const int WaitingCopyLagFrames = 20;
 
         sealed class Room
         {
@@ -110,9 +114,14 @@ namespace GooglePlayGames.BasicApi.RealTime
                 PlayGamesPlatform.Log("message to " + participantId + " dropped: not in a room with them");
                 return;
             }
+            Send(r, reliable ? Reliable : Unreliable, data);
+        }
+
+        static void Send(Room r, byte kind, byte[] data)
+        {
             try
             {
-                Write(r, reliable ? Reliable : Unreliable, data);
+                Write(r, kind, data);
             }
             catch (Exception e)
             {
@@ -209,14 +218,13 @@ namespace GooglePlayGames.BasicApi.RealTime
                     string otherName = Expect(r, Hello);
                     Write(r, Welcome, Encoding.UTF8.GetBytes(name));
                     Expect(r, Ack);
-                    Connected(r, new Participant("p1", name), new Participant("p2", otherName));
+                    Connected(r, new Participant("p1", name), new Participant("p2", otherName), WaitingCopyLagFrames);
                 }
                 else
                 {
                     Write(r, Hello, Encoding.UTF8.GetBytes(name));
                     string otherName = Expect(r, Welcome);
-                    Connected(r, new Participant("p2", name), new Participant("p1", otherName));
-                    Write(r, Ack, new byte[0]);
+                    Connected(r, new Participant("p2", name), new Participant("p1", otherName), 0);
                 }
                 while (true)
                 {
@@ -243,10 +251,15 @@ namespace GooglePlayGames.BasicApi.RealTime
             Engine.Post(() => Ended(r, error));
         }
 
-        void Connected(Room r, Participant self, Participant other)
+        void Connected(Room r, Participant self, Participant other, int framesLater)
         {
             Engine.Post(() =>
             {
+                if (framesLater > 0)
+                {
+                    Connected(r, self, other, framesLater - 1);
+                    return;
+                }
                 if (room != r || r.state != State.Setup)
                 {
                     return;
@@ -258,6 +271,10 @@ namespace GooglePlayGames.BasicApi.RealTime
                 EndWaitingRoom(r);
                 r.listener.OnPeersConnected(new[] { other.ParticipantId });
                 r.listener.OnRoomConnected(true);
+                if (self.ParticipantId == "p2")
+                {
+                    Send(r, Ack, new byte[0]);
+                }
             });
         }
 
