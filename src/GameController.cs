@@ -922,7 +922,7 @@ public class GameController : MonoBehaviour
             ReportWinner();
         }
 
-        RemoveMessage();
+        MessagePlayed = true;
         Invoke("LeaveRoom", 3);
 
         if (isOnlineGame)

@@ -257,8 +257,8 @@ public class SceneController : MonoBehaviour {
 
     public void CloseWindow(PopupWindow window)
     {
-        // Ignores windows that are not on the stack.
-        if (!windowStack.Contains(window))
+        // Ignores windows that are not on the stack, and windows already closing.
+        if (!windowStack.Contains(window) || windowsToRemove.Contains(window))
         {
             Debug.Log("window is not shown");
             return;
@@ -281,7 +281,6 @@ public class SceneController : MonoBehaviour {
         while (windowsToRemove.Count > 0)
         {
             PopupWindow window = windowsToRemove[0];
-            windowsToRemove.Remove(window);
 
             blockRayCasts = true;
 
@@ -290,6 +289,9 @@ public class SceneController : MonoBehaviour {
             window.closeEvent.OnNext(Unit.Default);
 
             yield return new WaitForSeconds(.25f);
+
+            // Removed only after the wait, so a second close of this window while it animates out is ignored.
+            windowsToRemove.Remove(window);
 
             window.gameObject.SetActive(false);
             window.transform.SetParent(null);
@@ -356,6 +358,10 @@ public class SceneController : MonoBehaviour {
 
     public void CloseAllWindows()
     {
+        // Windows waiting to be shown are dropped; one already animating in is on the stack and closes below.
+        windowsToShow.Clear();
+        windowsToShowInQueue.Clear();
+
         // Walks from the top of the stack so the topmost window is queued to close first.
         for (int i = windowStack.Count - 1; i >= 0; i--)
         {

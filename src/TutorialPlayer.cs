@@ -262,6 +262,7 @@ public class TutorialPlayer : MonoBehaviour
     {
         ShowMessage(messageText);
         
+        int sibling_index = scene.game.powerPanel.transform.GetSiblingIndex();
         scene.game.powerPanel.transform.SetParent(tutorNode.transform);
 
         PoweerContour.gameObject.SetActive(true);
@@ -270,6 +271,7 @@ public class TutorialPlayer : MonoBehaviour
 
         HideMessage();
         scene.game.powerPanel.transform.SetParent(scene.game.transform);
+        scene.game.powerPanel.transform.SetSiblingIndex(sibling_index);
 
         yield return FillContour(PoweerContour.GetComponent<Image>(), false);
         PoweerContour.gameObject.SetActive(false);

@@ -11,6 +11,7 @@ public class VersusListener : MonoBehaviour, RealTimeMultiplayerListener
 {
     public ReactiveProperty<bool> waitingRoomUI = new ReactiveProperty<bool>();
     private bool RoomConnected;
+    private bool waitingRoomClosed;
 
     ConnectionCollector connections = new ConnectionCollector();
 
@@ -51,15 +52,21 @@ public class VersusListener : MonoBehaviour, RealTimeMultiplayerListener
     }
 
     /// <summary>
-    /// While the waiting UI is shown and the room is not connected, LeaveRoom is called again every
-    /// frame.
+    /// Once the game is back from the waiting UI and the room is not connected, LeaveRoom is called
+    /// again every frame.
     /// </summary>
     void Update()
     {
-        if (waitingRoomUI.Value == true && PlayGamesPlatform.Instance.RealTime.IsRoomConnected() == false)
+        if (waitingRoomClosed && waitingRoomUI.Value == true && PlayGamesPlatform.Instance.RealTime.IsRoomConnected() == false)
         {
             PlayGamesPlatform.Instance.RealTime.LeaveRoom();
         }
+    }
+
+    void OnApplicationPause(bool pause)
+    {
+        // The waiting UI covers the game while it is shown; the game resuming means it has closed.
+        waitingRoomClosed = !pause && waitingRoomUI.Value;
     }
 
     IEnumerator GameStart()
@@ -69,7 +76,7 @@ public class VersusListener : MonoBehaviour, RealTimeMultiplayerListener
         waitingRoomUI.Value = false;
 
         participants = PlayGamesPlatform.Instance.RealTime.GetConnectedParticipants(); 
-        Debug.Log("START " + participants.Count);
+        Debug.Log("START " + (participants != null ? participants.Count : 0));
         if (participants != null)
         if (participants.Count > 1)
         {
@@ -96,6 +103,7 @@ public class VersusListener : MonoBehaviour, RealTimeMultiplayerListener
         if ((waitingRoomUI.Value) == false)
         {
             Debug.Log("ROOM SHOW UI " );
+            waitingRoomClosed = false;
             waitingRoomUI.Value = true;
             PlayGamesPlatform.Instance.RealTime.ShowWaitingRoomUI();
         }

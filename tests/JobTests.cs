@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using Dordevel;
+using UniRx;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -221,12 +222,15 @@ public class JobTests : GameTest
         StartOfflineMatch("Skin0");
         Tap("PauseButton");
         Assert.True(Shown("PauseWindow"));
+        int closes = 0;
+        game.scene.GetWindow<PopupWindow>("PauseWindow").closeEvent.Subscribe(_ => closes++);
         Tap("CloseButton");
         Assert.False(Shown("PauseWindow"));
         Tap("PauseButton");
         Tap("QuitButton");
         Assert.True(Shown("Menu") && !Shown("Game") && !Shown("PauseWindow"));
         Assert.Contains("Analytics: DefeatButton", log.ToString());
+        Assert.Equal(2, closes);
     }
 
     [Fact]
@@ -244,7 +248,7 @@ public class JobTests : GameTest
         Assert.Equal((true, false, false), (Shown("GameEndWindow"), Shown("PauseWindow"), Shown("AdWindow")));
         Tap("MenuButton");
         Run(1);
-        Assert.Equal((false, true), (Shown("GameEndWindow"), Shown("AdWindow")));
+        Assert.Equal((false, false), (Shown("GameEndWindow"), Shown("AdWindow")));
     }
 
     [Fact]

@@ -139,10 +139,13 @@ public class OnlineTests : GameTest
     public void FarSideLeavingMidMatchWinsItAndReportsScore()
     {
         Fight();
+        Run(2);
         far.client.LeaveRoom();
         Until(() => Shown("GameEndWindow"));
         Assert.Equal("You win!", TextOf("WindowText"));
         Assert.Contains("score\tYOUR_LEADERBOARD_ID\t1", File.ReadAllText(Path.Combine(dataPath, "playgames_Ann.txt")));
+        Tap("RepeatButton");
+        Assert.True(Shown("Skin1"));
     }
 
     // The far side waits for its invited friend; the game, as the joining copy, accepts from the inbox.

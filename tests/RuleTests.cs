@@ -270,6 +270,11 @@ public class RuleTests : GameTest
         Run(1);
         Assert.Same(end, scene.currentWindow);
         Assert.True(end.shown && Shown("PopupLayer"));
+        scene.ShowWindow(pause);
+        scene.ShowWindow(ad);
+        scene.ShowScreen(Screens.menu);
+        Run(2);
+        Assert.False(end.gameObject.activeSelf || pause.gameObject.activeSelf || ad.gameObject.activeSelf || Shown("PopupLayer"));
     }
 
     [Theory]

@@ -118,13 +118,14 @@ namespace Dordevel
 
         static public void LoadButton()
         {
-            // LoadButton and ShowAd do nothing before Start has run.
+            // LoadButton does nothing before Start has run; ShowAd then shows the placeholder ad.
             if (DordevelSDKObject != null) DordevelSDKObject.Call("LoadButton");
         }
 
         static public void ShowAd()
         {
             if (DordevelSDKObject != null) DordevelSDKObject.Call("ShowAd");
+            else DummyAdShow = true;
         }
 
         /// <summary>
