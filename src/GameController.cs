@@ -128,14 +128,10 @@ public class GameController : MonoBehaviour
 
     public static GameData ReadGameDataFromDisk()
     {
-        GameData gameData = null;
-
         TextAsset staticRes = Resources.Load("StaticData") as TextAsset;
         MemoryStream stream = new MemoryStream(staticRes.bytes);
         IFormatter formatter = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
-        gameData = formatter.Deserialize(stream) as GameData;
-
-        return gameData;
+        return formatter.Deserialize(stream) as GameData;
     }
 
     static string savePath
@@ -203,7 +199,7 @@ public class GameController : MonoBehaviour
 
             if (player.energy.Value == 0)
             {
-                LocalNotification.SendNotification(10, (long)Mathf.RoundToInt((float)(player.persistent.energyRechargeTime - DateTime.Now).TotalSeconds), LocalizedText.LocalString("push_text"), LocalizedText.LocalString("push_label"), new Color32(0xff, 0x44, 0x44, 255), true, true, true, "", LocalNotification.NotificationExecuteMode.Inexact);
+                LocalNotification.SendNotification(10, Mathf.RoundToInt((float)(player.persistent.energyRechargeTime - DateTime.Now).TotalSeconds), LocalizedText.LocalString("push_text"), LocalizedText.LocalString("push_label"), new Color32(0xff, 0x44, 0x44, 255), true, true, true, "", LocalNotification.NotificationExecuteMode.Inexact);
 
             }
         }
@@ -728,7 +724,7 @@ public class GameController : MonoBehaviour
 
                     UnityEngine.Debug.Log("Winner is me");
                     gameState.enemy.health -= damage;
-                    gameState.enemy.health = (int)Mathf.Clamp(gameState.enemy.health, 0, gameState.enemy.maxHealth);
+                    gameState.enemy.health = Mathf.Clamp(gameState.enemy.health, 0, gameState.enemy.maxHealth);
                 }
                 if (gameState.me.hitPower < gameState.enemy.hitPower)
                 {
@@ -746,7 +742,7 @@ public class GameController : MonoBehaviour
 
                     UnityEngine.Debug.Log("Winner is enemy");
                     gameState.me.health -= damage;
-                    gameState.me.health = (int)Mathf.Clamp(gameState.me.health, 0, gameState.me.maxHealth);
+                    gameState.me.health = Mathf.Clamp(gameState.me.health, 0, gameState.me.maxHealth);
                 }
             }
             else if (gameState.me.superAttack)
@@ -765,7 +761,7 @@ public class GameController : MonoBehaviour
 
                 UnityEngine.Debug.Log("Winner is me");
                 gameState.enemy.health -= damage;
-                gameState.enemy.health = (int)Mathf.Clamp(gameState.enemy.health, 0, gameState.enemy.maxHealth);
+                gameState.enemy.health = Mathf.Clamp(gameState.enemy.health, 0, gameState.enemy.maxHealth);
             }
             else
             {
@@ -785,7 +781,7 @@ public class GameController : MonoBehaviour
 
                 UnityEngine.Debug.Log("Winner is enemy");
                 gameState.me.health -= damage;
-                gameState.me.health = (int)Mathf.Clamp(gameState.me.health, 0, gameState.me.maxHealth);
+                gameState.me.health = Mathf.Clamp(gameState.me.health, 0, gameState.me.maxHealth);
             }
             gameState.me.stamina -= gameState.me.hitPower;
             gameState.enemy.stamina -= gameState.enemy.hitPower;
@@ -1033,7 +1029,7 @@ public class GameController : MonoBehaviour
             {
                 Debug.Log("SCORE REPOERTED SUCCESFULLY");
 
-                ReportAchievements((int)Mathf.RoundToInt(score));
+                ReportAchievements(Mathf.RoundToInt(score));
             }
             else
                 Debug.Log("SCORE REPOERT FAIL");
