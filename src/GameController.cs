@@ -786,27 +786,27 @@ public class GameController : MonoBehaviour
             gameState.me.stamina -= gameState.me.hitPower;
             gameState.enemy.stamina -= gameState.enemy.hitPower;
 
-            int stemp;
+            int staminaGain;
             if (gameState.me.hitPower == 0)
             {
-                stemp = 3;
+                staminaGain = 3;
             }
             else
             {
-                stemp = 1;
+                staminaGain = 1;
             }
-            gameState.me.stamina = Mathf.Clamp(gameState.me.stamina + stemp, 0, gameState.me.maxStamina);
+            gameState.me.stamina = Mathf.Clamp(gameState.me.stamina + staminaGain, 0, gameState.me.maxStamina);
 
 
             if (gameState.enemy.hitPower == 0)
             {
-                stemp = 3;
+                staminaGain = 3;
             }
             else
             {
-                stemp = 1;
+                staminaGain = 1;
             }
-            gameState.enemy.stamina = Mathf.Clamp(gameState.enemy.stamina + stemp, 0, gameState.enemy.maxStamina);
+            gameState.enemy.stamina = Mathf.Clamp(gameState.enemy.stamina + staminaGain, 0, gameState.enemy.maxStamina);
 
             StartNewRound();
         }

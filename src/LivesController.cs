@@ -10,11 +10,11 @@ public class LivesController : MonoBehaviour
 	public GameObject timer_panel;
 	public int lives;
 	public Text timerText;
-	private Image[] sheets;
+	private Image[] hearts;
 	// Use this for initialization
 	void Start()
 	{
-		sheets = lives_panel.GetComponentsInChildren<Image>();
+		hearts = lives_panel.GetComponentsInChildren<Image>();
 	}
 
 	public void SetLives()
@@ -29,11 +29,11 @@ public class LivesController : MonoBehaviour
 		{
 			lives_panel.SetActive(true);
 			timer_panel.SetActive(false);
-			foreach (Image l in sheets)
+			foreach (Image l in hearts)
 			{
 				// Hearts are crossed out from the start of the sibling order. With 5 images and
 				// count 3, indices 0 and 1 are crossed (5>3, 4>3), and 2 to 4 stay whole.
-				l.sprite = (sheets.Length - l.transform.GetSiblingIndex() > count) ? heart_crossed_sprite : heart_sprite;
+				l.sprite = (hearts.Length - l.transform.GetSiblingIndex() > count) ? heart_crossed_sprite : heart_sprite;
 			}
 		}
 		else
